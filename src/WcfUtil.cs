@@ -13,9 +13,7 @@ namespace Rensatix.Utilitarios
                 myWSHttpBinding.MaxReceivedMessageSize = 2147483647;
                 myWSHttpBinding.MaxBufferPoolSize = 2147483647;
 
-                HttpTransportSecurity httpTransportSecurity = new HttpTransportSecurity();
-                httpTransportSecurity.ClientCredentialType = HttpClientCredentialType.None;
-                myWSHttpBinding.Security.Transport = httpTransportSecurity;
+                myWSHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
 
                 return myWSHttpBinding;
             }

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.ServiceModel;
+using System.Web;
+using System.Web.Hosting;
+using Rensatix.Utilitarios;
+
+namespace Example
+{
+    [ServiceContract]
+    public interface ISaludo
+    {
+        [OperationContract]
+        string Saludar(string nombre);
+    }
+
+    public class Saludo : ISaludo
+    {
+        public string Saludar(string nombre)
+        {
+            return "Hola " + nombre;
+        }
+    }
+
+    public class PageHost : MarshalByRefObject
+    {
+        public string Render(string page)
+        {
+            StringWriter writer = new StringWriter();
+            HttpRuntime.ProcessRequest(new SimpleWorkerRequest(page, "", writer));
+            return writer.ToString();
+        }
+    }
+
+    public class Program
+    {
+        // Uso: Example.exe <puerto SMTP en 127.0.0.1> <puerto libre para WCF>
+        public static void Main(string[] args)
+        {
+            Crypt crypt = new Crypt();
+            string cifrado = crypt.EncryptString("texto de ejemplo");
+            Console.WriteLine("EncryptString: " + cifrado);
+            Console.WriteLine("DecryptString: " + crypt.DecryptString(cifrado));
+            Console.WriteLine("DecryptString of foreign text: \"" + crypt.DecryptString("ajeno") + "\"");
+
+            string adjunto = Path.Combine(Path.GetTempPath(), "ejemplo-adjunto.txt");
+            File.WriteAllText(adjunto, "adjunto de ejemplo");
+            Email email = new Email();
+            email.FromEmail = "ejemplo@example.com";
+            email.Subject = "Correo de ejemplo";
+            email.Body = "<b>Hola</b>";
+            email.IsBodyHtml = true;
+            email.MailTo.Add("uno@example.com");
+            email.MailTo.Add("dos@example.com");
+            email.Attach.Add(adjunto);
+            email.SmtpServer = "127.0.0.1";
+            email.SmtpPort = int.Parse(args[0]);
+            email.UserName = "usuario";
+            email.Password = "clave";
+            email.SendMail();
+            Console.WriteLine("SendMail: sent to 127.0.0.1:" + args[0]);
+
+            ObtieneParametros parametros = new ObtieneParametros();
+            parametros.AddValueKeyRegedit("EjemploPlano", "valor plano", false);
+            parametros.AddValueKeyRegedit("EjemploCifrado", "valor secreto", true);
+            Console.WriteLine("GetValueKeyRegedit plain: " + parametros.GetValueKeyRegedit("EjemploPlano", false));
+            Console.WriteLine("GetValueKeyRegedit decrypted: " + parametros.GetValueKeyRegedit("EjemploCifrado", true));
+            Console.WriteLine("GetValueKeyRegedit missing: \"" + parametros.GetValueKeyRegedit("EjemploFalta", false) + "\"");
+            foreach (KeyValuePair<string, object> par in parametros.GetRegistrySubKeys())
+                Console.WriteLine("GetRegistrySubKeys: " + par.Key + " = " + par.Value);
+
+            Uri direccion = new Uri("http://127.0.0.1:" + args[1] + "/Saludo");
+            ServiceHost servicio = new ServiceHost(typeof(Saludo));
+            servicio.AddServiceEndpoint(typeof(ISaludo), WcfUtil.wSHttpBinding, direccion);
+            servicio.Open();
+            ChannelFactory<ISaludo> cliente = new ChannelFactory<ISaludo>(WcfUtil.wSHttpBinding, new EndpointAddress(direccion));
+            Console.WriteLine("WcfUtil.wSHttpBinding: " + cliente.CreateChannel().Saludar("WCF"));
+            cliente.Close();
+            servicio.Close();
+
+            string sitio = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(sitio, "bin"));
+            foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.*"))
+                File.Copy(dll, Path.Combine(sitio, "bin", Path.GetFileName(dll)));
+            File.Move(Path.Combine(sitio, "bin", "Pagina.aspx"), Path.Combine(sitio, "Pagina.aspx"));
+            PageHost host = (PageHost)ApplicationHost.CreateApplicationHost(typeof(PageHost), "/", sitio);
+            foreach (string linea in host.Render("Pagina.aspx").Split('\n'))
+                if (linea.Contains("window."))
+                    Console.WriteLine("WebMethods: " + linea.Trim());
+        }
+    }
+}
