@@ -70,6 +70,17 @@ namespace Example
             foreach (KeyValuePair<string, object> par in parametros.GetRegistrySubKeys())
                 Console.WriteLine("GetRegistrySubKeys: " + par.Key + " = " + par.Value);
 
+            ComManager.StartCOMApplication("Rensatix.Ventas");
+            Console.WriteLine("StartCOMApplication: Rensatix.Ventas started");
+            ComManager.ShutDownCOMApplication("Rensatix.Cobranza");
+            Console.WriteLine("ShutDownCOMApplication: Rensatix.Cobranza shut down");
+            ComManager.CreateComponent("Rensatix.Ventas", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Rensatix.Utilitarios.dll"));
+            Console.WriteLine("ValidateIfComponentExist Rensatix.Utilitarios: " + ComManager.ValidateIfComponentExist("Rensatix.Ventas", "Rensatix.Utilitarios"));
+            Console.WriteLine("ValidateIfCOMApplicationExist Rensatix.Ventas: " + ComManager.ValidateIfCOMApplicationExist("Rensatix.Ventas"));
+            Console.WriteLine("ValidateIfRoleExist Operadores: " + ComManager.ValidateIfRoleExist("Rensatix.Ventas", "Operadores"));
+            Console.WriteLine("ValidateIfUserInRoleExist RENSATIX\\operador: " + ComManager.ValidateIfUserInRoleExist("Rensatix.Ventas", "Operadores", "RENSATIX\\operador"));
+            Console.WriteLine("ValidateIfSubscriptionExist AvisoFactura: " + ComManager.ValidateIfSubscriptionExist("Rensatix.Ventas", "Rensatix.Ventas.Facturas", "AvisoFactura"));
+
             Uri direccion = new Uri("http://127.0.0.1:" + args[1] + "/Saludo");
             ServiceHost servicio = new ServiceHost(typeof(Saludo));
             servicio.AddServiceEndpoint(typeof(ISaludo), WcfUtil.wSHttpBinding, direccion);
