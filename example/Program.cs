@@ -81,6 +81,15 @@ namespace Example
             Console.WriteLine("ValidateIfUserInRoleExist RENSATIX\\operador: " + ComManager.ValidateIfUserInRoleExist("Rensatix.Ventas", "Operadores", "RENSATIX\\operador"));
             Console.WriteLine("ValidateIfSubscriptionExist AvisoFactura: " + ComManager.ValidateIfSubscriptionExist("Rensatix.Ventas", "Rensatix.Ventas.Facturas", "AvisoFactura"));
 
+            IISManager.CreateApplicationPool("RensatixPool", "v4.0", IISManager.ApplicationPoolIdentity.SpecificUser, "RENSATIX\\servicio", "clave");
+            Console.WriteLine("ValidateIfApplicationPoolExist RensatixPool: " + IISManager.ValidateIfApplicationPoolExist("RensatixPool"));
+            IISManager.CreateSite("Rensatix", Path.GetTempPath());
+            Console.WriteLine("ValidateIfSiteExist Rensatix: " + IISManager.ValidateIfSiteExist("Rensatix"));
+            IISManager.CreateWebApplication("Rensatix", "Ventas", Path.GetTempPath());
+            Console.WriteLine("ValidateIfApplicationExist Ventas: " + IISManager.ValidateIfApplicationExist("Rensatix", "Ventas"));
+            IISManager.SetApplicationPool("Rensatix", "Ventas", "RensatixPool");
+            Console.WriteLine("GetApplicationPoolForWebApplication Ventas: " + IISManager.GetApplicationPoolForWebApplication("Rensatix", "Ventas"));
+
             Uri direccion = new Uri("http://127.0.0.1:" + args[1] + "/Saludo");
             ServiceHost servicio = new ServiceHost(typeof(Saludo));
             servicio.AddServiceEndpoint(typeof(ISaludo), WcfUtil.wSHttpBinding, direccion);
