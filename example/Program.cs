@@ -70,6 +70,20 @@ namespace Example
             foreach (KeyValuePair<string, object> par in parametros.GetRegistrySubKeys())
                 Console.WriteLine("GetRegistrySubKeys: " + par.Key + " = " + par.Value);
 
+            SqlServerManager sql = new SqlServerManager(false, "localhost", "sa", "Rensatix.2026");
+            Console.WriteLine("ValidateConnection sa: " + sql.ValidateConnection());
+            Console.WriteLine("ValidateConnection trusted: " + new SqlServerManager(true, "localhost", null, null).ValidateConnection());
+            if (!sql.ValidateIfLoginExist("rensatix"))
+                sql.CreateLogin("rensatix", "Clave.2026");
+            Console.WriteLine("ValidateIfLoginExist rensatix: " + sql.ValidateIfLoginExist("rensatix"));
+            Console.WriteLine("ValidateIfDbExist Rensatix: " + sql.ValidateIfDbExist("Rensatix"));
+            if (!sql.ValidateIfUserExist("Rensatix", "rensatix"))
+                sql.CreateUser("Rensatix", "rensatix");
+            Console.WriteLine("ValidateIfUserExist rensatix: " + sql.ValidateIfUserExist("Rensatix", "rensatix"));
+            if (!sql.ValidateIfUserHasRole("Rensatix", "rensatix", "db_datareader"))
+                sql.AddRoleToUser("Rensatix", "rensatix", "db_datareader");
+            Console.WriteLine("ValidateIfUserHasRole db_datareader: " + sql.ValidateIfUserHasRole("Rensatix", "rensatix", "db_datareader"));
+
             ComManager.StartCOMApplication("Rensatix.Ventas");
             Console.WriteLine("StartCOMApplication: Rensatix.Ventas started");
             ComManager.ShutDownCOMApplication("Rensatix.Cobranza");
