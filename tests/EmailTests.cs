@@ -19,10 +19,7 @@ namespace Rensatix.Utilitarios.Tests
             string attachment = Path.Combine(dir, "adjunto.txt");
             File.WriteAllText(attachment, "contenido del adjunto");
 
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
 
             Process smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 String.Format("-m aiosmtpd -n -l 127.0.0.1:{0} -c aiosmtpd.handlers.Mailbox {1}", port, Path.Combine(dir, "mail"))) { UseShellExecute = false });
@@ -55,6 +52,15 @@ namespace Rensatix.Utilitarios.Tests
                 smtp.Kill();
                 Directory.Delete(dir, true);
             }
+        }
+
+        internal static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         private static void WaitForPort(int port)

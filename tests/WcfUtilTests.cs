@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using Rensatix.Utilitarios;
 using Xunit;
@@ -27,11 +25,7 @@ namespace Rensatix.Utilitarios.Tests
         [Fact]
         public void ServiceAndClientExchangeAMessageLargerThan64KiB()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Uri address = new Uri(String.Format("http://127.0.0.1:{0}/Eco", port));
+            Uri address = new Uri(String.Format("http://127.0.0.1:{0}/Eco", EmailTests.FreePort()));
 
             ServiceHost host = new ServiceHost(typeof(EcoService));
             host.AddServiceEndpoint(typeof(IEco), WcfUtil.wSHttpBinding, address);
