@@ -93,35 +93,44 @@ namespace Rensatix.Utilitarios
             SmtpClient smtp = new SmtpClient();
             NetworkCredential cred = new NetworkCredential();
 
-            //Creamos el e-mail
-            email.From = new MailAddress(FromEmail);
-            email.Subject = Subject;
-            email.Body = Body;
-            email.IsBodyHtml = IsBodyHtml;
-            email.Priority = MailPriority.High;            
+            try
+            {
+                //Creamos el e-mail
+                email.From = new MailAddress(FromEmail);
+                email.Subject = Subject;
+                email.Body = Body;
+                email.IsBodyHtml = IsBodyHtml;
+                email.Priority = MailPriority.High;            
                         
-            //Agregamos las cuentas a las que queremos enviarlo
-            foreach (string mail in MailTo)
-            {
-                email.To.Add(mail);
-            }
+                //Agregamos las cuentas a las que queremos enviarlo
+                foreach (string mail in MailTo)
+                {
+                    email.To.Add(mail);
+                }
 
-            //Agregamos los archivos adjuntos
-            foreach (string file in Attach)
-            {
-                email.Attachments.Add(new Attachment(file));
-            }
+                //Agregamos los archivos adjuntos
+                foreach (string file in Attach)
+                {
+                    email.Attachments.Add(new Attachment(file));
+                }
             
-            //Configuramos lo referente a las credenciales en caso de utilizarse un servidor de SMTP
-            cred.Domain = Domain; //El dominio de la cuenta de red
-            cred.UserName = UserName; //La cuenta de red
-            cred.Password = Password; //La clave de la cuenta de red
-            smtp.Credentials = cred; //Le decimos al SMTP cuales credenciales debe usar para entrar a la cuenta
+                //Configuramos lo referente a las credenciales en caso de utilizarse un servidor de SMTP
+                cred.Domain = Domain; //El dominio de la cuenta de red
+                cred.UserName = UserName; //La cuenta de red
+                cred.Password = Password; //La clave de la cuenta de red
+                smtp.Credentials = cred; //Le decimos al SMTP cuales credenciales debe usar para entrar a la cuenta
 
-            //Configuramos el servidor y enviamos el correo
-            smtp.Host = SmtpServer;
-            smtp.Port = SmtpPort;
-            smtp.Send(email);
+                //Configuramos el servidor y enviamos el correo
+                smtp.Host = SmtpServer;
+                smtp.Port = SmtpPort;
+                smtp.Send(email);
+            }
+            finally
+            {
+                email.Attachments.Dispose();
+                email.Dispose();
+                smtp.Dispose();
+            }
         }
     }
 }

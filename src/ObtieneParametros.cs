@@ -15,7 +15,10 @@ namespace Rensatix.Utilitarios
                 RegistryKey key1 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem == true ? RegistryView.Registry64 : RegistryView.Registry32);
                 RegistryKey subkey = key1.OpenSubKey(key);
                 if (subkey == null)
-                    key1.CreateSubKey(key, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    key1.CreateSubKey(key, RegistryKeyPermissionCheck.ReadWriteSubTree).Close();
+                else
+                    subkey.Close();
+                key1.Close();
             }
             catch
             {
@@ -57,9 +60,15 @@ namespace Rensatix.Utilitarios
                         key2.SetValue(KeyStringName, new Crypt().EncryptString(KeyStringValue), RegistryValueKind.String);
                     else
                         key2.SetValue(KeyStringName, KeyStringValue, RegistryValueKind.String);
+
+                    key2.Close();
                 }
+                key1.Close();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                throw new Exception("The value '" + KeyStringName + "' could not be saved in the registry key 'ParametrosProcesoRensatix'", ex);
+            }
         }        
 
         public Dictionary<string, object> GetRegistrySubKeys()

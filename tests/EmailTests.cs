@@ -39,6 +39,10 @@ namespace Rensatix.Utilitarios.Tests
                 email.Password = "clave";
                 email.SendMail();
 
+                using (File.Open(attachment, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                }
+
                 string message = File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "mail", "new"))[0]);
                 Assert.Contains("uno@example.com", message);
                 Assert.Contains("dos@example.com", message);

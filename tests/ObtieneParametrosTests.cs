@@ -21,6 +21,7 @@ namespace Rensatix.Utilitarios.Tests
             Assert.Equal("secreto", parametros.GetValueKeyRegedit(name + "Cifrado", true));
             Assert.NotEqual("secreto", parametros.GetValueKeyRegedit(name + "Cifrado", false));
             Assert.Equal("", parametros.GetValueKeyRegedit(name + "Falta", false));
+            Assert.ThrowsAny<Exception>(() => parametros.AddValueKeyRegedit(name + "Nulo", null, false));
 
             Dictionary<string, object> all = parametros.GetRegistrySubKeys();
             Assert.Equal("valor", all[name + "Plano"]);
