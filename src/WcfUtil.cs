@@ -10,8 +10,8 @@ namespace Rensatix.Utilitarios
             {
                 WSHttpBinding myWSHttpBinding = new WSHttpBinding();
                 myWSHttpBinding.Security.Mode = SecurityMode.None;
-                myWSHttpBinding.MaxReceivedMessageSize = 2147483647;
-                myWSHttpBinding.MaxBufferPoolSize = 2147483647;
+                myWSHttpBinding.MaxReceivedMessageSize = int.MaxValue;
+                myWSHttpBinding.MaxBufferPoolSize = int.MaxValue;
 
                 myWSHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
 
