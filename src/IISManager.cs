@@ -92,7 +92,7 @@ namespace Rensatix.Utilitarios
                 {
                     if (null == serverManager.Sites[siteName].Applications[String.Format("/{0}", applicationName)])
                     {
-                        var newApp = serverManager.Sites[siteName].Applications.Add(String.Format("/{0}", applicationName), path);
+                        serverManager.Sites[siteName].Applications.Add(String.Format("/{0}", applicationName), path);
                         serverManager.CommitChanges();
                     }
                 }
@@ -108,10 +108,10 @@ namespace Rensatix.Utilitarios
             ServerManager serverManager = new ServerManager();
             try
             {
-                var newSite = serverManager.Sites;
-                if (null == newSite[siteName])
+                var sites = serverManager.Sites;
+                if (null == sites[siteName])
                 {
-                    newSite.Add(siteName, "http", "*:80:", path);
+                    sites.Add(siteName, "http", "*:80:", path);
                     serverManager.CommitChanges();
                 }
             }
