@@ -84,12 +84,12 @@ namespace Rensatix.Utilitarios
 
         public bool ValidateIfDbExist(string dbName)
         {
-            return !(null == SqlServer.Databases[dbName]);
+            return null != SqlServer.Databases[dbName];
         }
 
         public bool ValidateIfLoginExist(string loginUsername)
         {
-            return !(null == SqlServer.Logins[loginUsername]);
+            return null != SqlServer.Logins[loginUsername];
         }
 
         public bool ValidateIfUserExist(string dbName, string loginUsername)
@@ -98,7 +98,7 @@ namespace Rensatix.Utilitarios
             Database db = SqlServer.Databases[dbName];
             if (db != null)
             {
-                existe = !(null == db.Users[loginUsername]);
+                existe = null != db.Users[loginUsername];
             }
             return existe;
         }
