@@ -12,13 +12,13 @@ namespace Rensatix.Utilitarios
         {
             try
             {
-                RegistryKey key1 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem == true ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey subkey = key1.OpenSubKey(key);
-                if (subkey == null)
-                    key1.CreateSubKey(key, RegistryKeyPermissionCheck.ReadWriteSubTree).Close();
+                RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                RegistryKey subKey = baseKey.OpenSubKey(key);
+                if (subKey == null)
+                    baseKey.CreateSubKey(key, RegistryKeyPermissionCheck.ReadWriteSubTree).Close();
                 else
-                    subkey.Close();
-                key1.Close();
+                    subKey.Close();
+                baseKey.Close();
             }
             catch
             {
@@ -31,17 +31,17 @@ namespace Rensatix.Utilitarios
             string ValueKeyRegedit = string.Empty;
             try
             {
-                RegistryKey key1 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem == true ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey key2 = key1.OpenSubKey(key, false);
+                RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                RegistryKey subKey = baseKey.OpenSubKey(key, false);
 
-                if (key2 != null)
+                if (subKey != null)
                 {
                     if (Decrypt)
-                        ValueKeyRegedit = new Crypt().DecryptString(Convert.ToString(key2.GetValue(KeyStringName)));
+                        ValueKeyRegedit = new Crypt().DecryptString(Convert.ToString(subKey.GetValue(KeyStringName)));
                     else
-                        ValueKeyRegedit = Convert.ToString(key2.GetValue(KeyStringName));
+                        ValueKeyRegedit = Convert.ToString(subKey.GetValue(KeyStringName));
 
-                    key2.Close();
+                    subKey.Close();
                 }
             }
             catch { }
@@ -52,18 +52,18 @@ namespace Rensatix.Utilitarios
         {
             try
             {
-                RegistryKey key1 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem == true ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey key2 = key1.OpenSubKey(key, true);
-                if (key2 != null)
+                RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+                RegistryKey subKey = baseKey.OpenSubKey(key, true);
+                if (subKey != null)
                 {
                     if (Encrypt)
-                        key2.SetValue(KeyStringName, new Crypt().EncryptString(KeyStringValue), RegistryValueKind.String);
+                        subKey.SetValue(KeyStringName, new Crypt().EncryptString(KeyStringValue), RegistryValueKind.String);
                     else
-                        key2.SetValue(KeyStringName, KeyStringValue, RegistryValueKind.String);
+                        subKey.SetValue(KeyStringName, KeyStringValue, RegistryValueKind.String);
 
-                    key2.Close();
+                    subKey.Close();
                 }
-                key1.Close();
+                baseKey.Close();
             }
             catch (Exception ex)
             {
@@ -75,13 +75,13 @@ namespace Rensatix.Utilitarios
         {
             Dictionary<string, object> dicKeys = new Dictionary<string, object>();
 
-            RegistryKey key1 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem == true ? RegistryView.Registry64 : RegistryView.Registry32);
-            using (RegistryKey subKey = key1.OpenSubKey(key))
+            RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+            using (RegistryKey subKey = baseKey.OpenSubKey(key))
             {
                 if (subKey != null)
                 {
-                    string[] valueName = subKey.GetValueNames();
-                    foreach (string name in valueName)
+                    string[] valueNames = subKey.GetValueNames();
+                    foreach (string name in valueNames)
                     {
                         object value = subKey.GetValue(name);
                         dicKeys.Add(name, value);
